@@ -1,0 +1,9 @@
+using UnityEngine;
+
+using EduUtils.Events;
+
+[DisallowMultipleComponent]
+public class SpriteRendererMouseEvent : GenericMouseEvent<SpriteRenderer>
+{
+
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class EggController : MonoBehaviour {
+    public int positionIndex;
+}
