@@ -10,7 +10,7 @@ using Xunit;
 
 // A new scene for each test, with what a game's scene holds: objects, sequences of sprites,
 // blank art, effect prefabs under an inactive holder. Fails the test on a logged exception.
-public abstract class GameTest
+public abstract partial class GameTest
 {
     protected readonly List<string> log = new List<string>();
     protected readonly GameObject prefabs;
