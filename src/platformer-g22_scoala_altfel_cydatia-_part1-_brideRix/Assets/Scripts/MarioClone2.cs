@@ -166,6 +166,7 @@ public class MarioClone2 : CustomMainGameScript {
 	void StopHuman () {
 		canClick = false;
 		horizontal = 0;
+		carRigidbody2D.velocity = Vector2.zero;
 		carAnimator.Play("idle");
 	}
 
