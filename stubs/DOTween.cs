@@ -62,6 +62,9 @@ namespace DG.Tweening
         private bool started;
         private float elapsed;
 
+        // Frame times summed in floats fall short of a round duration by a hair.
+        private const float TimeTolerance = 1e-4f;
+
         internal Tween(UnityEngine.Object target, float duration, Func<Vector3> getter, Action<Vector3> setter,
             Vector3 endValue, Func<Vector3, Vector3, float, Vector3> shape = null)
         {
@@ -137,15 +140,15 @@ namespace DG.Tweening
             if (!started)
             {
                 delay -= deltaTime;
-                if (delay > 0f)
+                if (delay > TimeTolerance)
                 {
                     return;
                 }
-                deltaTime = -delay;
+                deltaTime = Math.Max(-delay, 0f);
                 Begin();
             }
             elapsed += deltaTime;
-            if (loops >= 0 && (duration <= 0f || elapsed >= duration * loops))
+            if (loops >= 0 && (duration <= 0f || elapsed >= duration * loops - TimeTolerance))
             {
                 Complete();
             }
