@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using EduUtils.Events;
 using EduUtils.Visual;
+using EduUtils.Visual.FadeScreen;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +12,7 @@ using Xunit;
 
 // A new scene for each test, with what a game's scene holds: objects, sequences of sprites,
 // blank art, effect prefabs under an inactive holder. Fails the test on a logged exception.
-public abstract partial class GameTest
+public abstract class GameTest
 {
     protected readonly List<string> log = new List<string>();
     protected readonly GameObject prefabs;
@@ -74,4 +76,87 @@ public abstract partial class GameTest
 
     protected static int Clones(string name) =>
         UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name == name + "(Clone)");
+
+    // An ObjectSequence of ObjectSequences: one per kind, each showing that kind's looks.
+    protected static ObjectSequence Nest(string name, Transform parent, string[] kinds, params string[] looks)
+    {
+        GameObject go = Obj(name, parent);
+        go.SetActive(false);
+        ObjectSequence seq = go.AddComponent<ObjectSequence>();
+        seq.children = kinds.Select(k => Seq(k, go.transform, looks.Select(l => k + l).ToArray()).gameObject).ToArray();
+        go.SetActive(true);
+        return seq;
+    }
+
+    // The name of the clip whose AudioSource is playing, among the given clips.
+    protected static string Playing(AudioClip[] clips) =>
+        Heard(clips) is int i && i >= 0 ? clips[i].name : null;
+
+    // Sets a [SerializeField] private field, as the Inspector does.
+    protected static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            .SetValue(target, value);
+
+    protected static GameObject Hidden(string name, Transform parent = null)
+    {
+        GameObject go = Obj(name, parent);
+        go.SetActive(false);
+        return go;
+    }
+
+    // What a child sees differ between two pictures: an image on one side only, or in another color.
+    protected static bool Differs(GameObject left, GameObject right) =>
+        Shown(left) != Shown(right) || Shown(left) && left.name.Contains("color")
+            && left.GetComponent<ObjectSequence>().CurrentChildIndex != right.GetComponent<ObjectSequence>().CurrentChildIndex;
+
+    protected static MultiDimensionalGameObjectArray Row(params GameObject[] elements) =>
+        new MultiDimensionalGameObjectArray { elements = elements };
+
+    // Waits while the fade screen covers the game and clears again.
+    protected static void FadeInOut()
+    {
+        SpriteRenderer screen = UnityEngine.Object.FindObjectsOfType<FadeScreen>().Single().GetComponent<SpriteRenderer>();
+        Until(() => screen.color.a == 1f);
+        Until(() => screen.color.a == 0f);
+        Host.Frame();
+    }
+
+    // Notes that its object was on screen for a frame: a hover border while a finger is on its square.
+    protected class Seen : MonoBehaviour
+    {
+        public bool seen;
+
+        private void Update()
+        {
+            seen = true;
+        }
+    }
+
+    // The index of the clip that an AudioSource is playing now, or -1.
+    protected static int Heard(AudioClip[] clips) =>
+        Array.FindIndex(clips, c => UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip == c));
+
+    // Makes an object of a prefab an ObjectSequence of new children named after the given names.
+    protected static ObjectSequence SeqOf(GameObject go, params string[] children)
+    {
+        ObjectSequence seq = go.AddComponent<ObjectSequence>();
+        seq.children = children.Select(c => Obj(c, go.transform)).ToArray();
+        return seq;
+    }
+
+    // A shown copy of the named prefab that matches, or null.
+    protected static GameObject ShownClone(string name, Func<GameObject, bool> match) =>
+        UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == name + "(Clone)" && Shown(g) && match(g));
+
+    // The name of the child a sequence shows.
+    protected static string Showing(GameObject go) => go.GetComponent<ObjectSequence>().children.First(Shown).name;
+
+    // An object with a box collider, tagged.
+    protected static GameObject Box(string name, float x, float y, bool trigger, string tag = "Untagged")
+    {
+        GameObject go = Obj(name, null, x, y);
+        go.tag = tag;
+        go.AddComponent<BoxCollider2D>().isTrigger = trigger;
+        return go;
+    }
 }
