@@ -29,7 +29,7 @@ namespace UnityEngine
             Scene.contacts.Clear();
             TweenEngine.Clear();
             Application.ClearListeners();
-            Input.pressedThisFrame = Input.releasedThisFrame = Input.held = false;
+            Input.pressedThisFrame = Input.releasedThisFrame = false;
             Time.time = 0f;
         }
 
@@ -94,12 +94,10 @@ namespace UnityEngine
                 throw new InvalidOperationException("Not on screen: " + target?.name);
             }
             Input.pressedThisFrame = true;
-            Input.held = true;
             Scene.Mouse(target, "OnMouseEnter");
             Scene.Mouse(target, "OnMouseDown");
             Frame();
             Run(seconds);
-            Input.held = false;
             Input.releasedThisFrame = true;
             Scene.Mouse(target, "OnMouseUp");
             Scene.Mouse(target, "OnMouseUpAsButton");

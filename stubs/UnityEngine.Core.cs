@@ -249,11 +249,6 @@ namespace UnityEngine
         {
             Scene.invokes.Add((this, methodName, Time.time + time));
         }
-
-        public void CancelInvoke(string methodName)
-        {
-            Scene.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        }
     }
 
     public sealed class Transform : Component, IEnumerable

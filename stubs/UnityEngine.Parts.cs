@@ -16,11 +16,9 @@ namespace UnityEngine
     {
         internal static bool pressedThisFrame;
         internal static bool releasedThisFrame;
-        internal static bool held;
 
         public static bool GetMouseButtonDown(int button) => button == 0 && pressedThisFrame;
         public static bool GetMouseButtonUp(int button) => button == 0 && releasedThisFrame;
-        public static bool GetMouseButton(int button) => button == 0 && held;
     }
 
     public enum LogType
@@ -180,11 +178,6 @@ namespace UnityEngine
         internal bool Overlaps(Collider2D other)
         {
             Vector3 d = other.center - center;
-            if (this is CircleCollider2D a && other is CircleCollider2D b)
-            {
-                float r = a.WorldRadius + b.WorldRadius;
-                return d.x * d.x + d.y * d.y < r * r;
-            }
             Vector2 e = HalfExtents + other.HalfExtents;
             return Math.Abs(d.x) < e.x && Math.Abs(d.y) < e.y;
         }
@@ -196,15 +189,6 @@ namespace UnityEngine
 
         internal override Vector2 HalfExtents =>
             new Vector2(Math.Abs(size.x * transform.lossyScale.x) / 2f, Math.Abs(size.y * transform.lossyScale.y) / 2f);
-    }
-
-    public sealed class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-
-        internal float WorldRadius => radius * Math.Max(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y));
-
-        internal override Vector2 HalfExtents => new Vector2(WorldRadius, WorldRadius);
     }
 
     public sealed class Collision2D
