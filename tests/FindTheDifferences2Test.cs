@@ -37,24 +37,7 @@ public class FindTheDifferences2Test : GameTest
             Assert.All(game.circleHighlights, h => Assert.False(h.activeSelf));
             for (int found = 0; found < 3; found++)
             {
-                int diff = Enumerable.Range(0, 5).First(i => Differs(left[i], right[i]));
-                if (level == 0 && found == 0)
-                {
-                    int same = Enumerable.Range(0, 5).First(i => !Differs(left[i], right[i]));
-                    Vector3 at = left[same].transform.position;
-                    Host.Tap(left[same]);
-                    Assert.Equal("Bad click!", log.Last());
-                    Assert.Equal(1, Clones("bad"));
-                    Assert.NotEqual(at, left[same].transform.position);
-                    Host.Tap(left[same]);
-                    Assert.Single(log);
-                }
-                Host.Tap(Shown(right[diff]) ? right[diff] : left[diff]);
-                Assert.Equal("Good click!", log.Last());
-                Assert.False(Differs(left[diff], right[diff]));
-                Assert.True(game.circleHighlights[found].activeSelf);
-                Assert.Equal(2, Clones("good"));
-                Host.Run(1.1f);
+                TapDifference(left, right, game.circleHighlights[found], level == 0 && found == 0 ? left : null);
             }
         }
         Until(() => game == null);

@@ -30,24 +30,7 @@ public class FindTheDifferencesTest : GameTest
         Host.Frame();
         for (int found = 0; found < 3; found++)
         {
-            int same = Enumerable.Range(0, 5).First(i => !Differs(left[i], right[i]));
-            int diff = Enumerable.Range(0, 5).First(i => Differs(left[i], right[i]));
-            if (found == 0)
-            {
-                Vector3 at = right[same].transform.position;
-                Host.Tap(right[same]);
-                Assert.Equal("Bad click!", log.Last());
-                Assert.Equal(1, Clones("bad"));
-                Assert.NotEqual(at, right[same].transform.position);
-                Host.Tap(right[same]);
-                Assert.Single(log);
-            }
-            Host.Tap(Shown(left[diff]) ? left[diff] : right[diff]);
-            Assert.Equal("Good click!", log.Last());
-            Assert.False(Differs(left[diff], right[diff]));
-            Assert.True(game.circleHighlights[found].activeSelf);
-            Assert.Equal(2, Clones("good"));
-            Host.Run(1.1f);
+            TapDifference(left, right, game.circleHighlights[found], found == 0 ? right : null);
         }
         Until(() => game == null);
         Assert.Equal("END GAME GOOD!", log.Last());

@@ -132,6 +132,48 @@ public abstract class GameTest
         }
     }
 
+    // FindTheDifferences(2): a tap on a same image of wrongSide (if given) shakes and is refused
+    // until the next find; then the difference is tapped on the side that shows it.
+    protected void TapDifference(GameObject[] left, GameObject[] right, GameObject circle, GameObject[] wrongSide)
+    {
+        int diff = Enumerable.Range(0, left.Length).First(i => Differs(left[i], right[i]));
+        if (wrongSide != null)
+        {
+            GameObject same = wrongSide[Enumerable.Range(0, left.Length).First(i => !Differs(left[i], right[i]))];
+            Vector3 at = same.transform.position;
+            Host.Tap(same);
+            Assert.Equal("Bad click!", log.Last());
+            Assert.Equal(1, Clones("bad"));
+            Assert.NotEqual(at, same.transform.position);
+            Host.Tap(same);
+            Assert.Single(log);
+        }
+        Host.Tap(Shown(right[diff]) ? right[diff] : left[diff]);
+        Assert.Equal("Good click!", log.Last());
+        Assert.False(Differs(left[diff], right[diff]));
+        Assert.True(circle.activeSelf);
+        Assert.Equal(2, Clones("good"));
+        Host.Run(1.1f);
+    }
+
+    // RotatingAroundNumber(Two): a wrong group (if asked) pops; the right one flies into the number, which fills by a sixth.
+    protected void TapGroup(GameObject[] groups, GameObject right, Transform fill, bool wrongFirst)
+    {
+        if (wrongFirst)
+        {
+            GameObject wrong = groups.First(e => e != right);
+            Host.Tap(wrong);
+            Assert.Equal("Bad click!", log.Last());
+            Assert.Equal(Vector3.zero, wrong.transform.localScale);
+            Assert.Equal(1, Clones("bad"));
+        }
+        float filled = fill.localScale.y;
+        Host.Tap(right);
+        Assert.Equal(1, Clones("good"));
+        Until(() => right.transform.position == Vector3.zero);
+        Assert.Equal(filled + 1f / 6f, fill.localScale.y, 4);
+    }
+
     // The index of the clip that an AudioSource is playing now, or -1.
     protected static int Heard(AudioClip[] clips) =>
         Array.FindIndex(clips, c => UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip == c));

@@ -39,19 +39,7 @@ public class RotatingAroundNumberTest : GameTest
             Assert.All(game.elementObjects, o => Assert.Single(o.elements.Where(s => Shown(s.gameObject)).Select(s => s.CurrentChild.name).Distinct()));
             Assert.Equal(3, game.elementColors.Select(c => c.CurrentChild.name).Distinct().Count());
             GameObject right = game.elements[System.Array.IndexOf(counts, 1)];
-            if (ask == 0)
-            {
-                GameObject wrong = game.elements.First(e => e != right);
-                Host.Tap(wrong);
-                Assert.Equal("Bad click!", log.Last());
-                Assert.Equal(Vector3.zero, wrong.transform.localScale);
-                Assert.Equal(1, Clones("bad"));
-            }
-            float filled = game.fill.localScale.y;
-            Host.Tap(right);
-            Assert.Equal(1, Clones("good"));
-            Until(() => right.transform.position == Vector3.zero);
-            Assert.Equal(filled + 1f / 6f, game.fill.localScale.y, 4);
+            TapGroup(game.elements, right, game.fill, ask == 0);
         }
         Until(() => game == null);
         Assert.Equal("END GAME GOOD!", log.Last());
