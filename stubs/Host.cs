@@ -304,7 +304,7 @@ namespace UnityEngine
                         c.waitingFor = other;
                         break;
                     default:
-                        c.resumeAt = Time.time + FrameEpsilon;
+                        c.resumeAt = Time.time + Host.FrameTime / 2f;
                         break;
                 }
                 return;
