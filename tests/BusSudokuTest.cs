@@ -21,6 +21,7 @@ public class BusSudokuTest : GameTest
         game.busSquares = Enumerable.Range(0, 9).Select(i => Seq("square" + i, null, "off", "on")).ToArray();
 
         Host.Frame();
+        var gaps = new System.Collections.Generic.HashSet<int>();
         for (int level = 0; level < 2; level++)
         {
             Until(() => game.rightBusses[2].transform.position.x == 7.075979f);
@@ -30,6 +31,7 @@ public class BusSudokuTest : GameTest
                 ObjectSequence gap = buses.Single(b => !b.CurrentChild.GetComponent<SpriteRenderer>().enabled);
                 ObjectSequence right = game.rightBusses.Single(r => r.CurrentChild.name == gap.CurrentChild.name);
                 SpriteRenderer hole = gap.CurrentChild.GetComponent<SpriteRenderer>();
+                gaps.Add(System.Array.IndexOf(buses, gap));
                 if (row == 0)
                 {
                     Host.Tap(right.gameObject);
@@ -52,6 +54,7 @@ public class BusSudokuTest : GameTest
                 Host.Run(1.1f);
             }
         }
+        Assert.Equal(3, gaps.Count);
         Until(() => game == null);
         Assert.Equal("END GAME GOOD!", log.Last());
     }

@@ -59,6 +59,9 @@ public class MarioCloneTest : GameTest
         Host.Hold(game.buttons[1], 1f);
         Assert.Equal(1, Clones("good"));
         Assert.Equal(human.transform.position, camera.transform.position);
+        Vector3 atCar = human.transform.position;
+        Host.Run(0.5f);
+        Assert.Equal(atCar, human.transform.position);
         Until(() => game == null);
         Assert.Equal("END GAME GOOD!", log.Last());
     }

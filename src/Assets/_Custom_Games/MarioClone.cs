@@ -147,6 +147,7 @@ public class MarioClone : CustomMainGameScript {
     private void StopHuman() {
         canClick = false;
         horizontal = 0;
+        humanRigidbody2D.velocity = Vector2.zero;
         humanAnimators[humanSequenceIndex].Play("idle");
     }
 

@@ -95,7 +95,7 @@ public class BusSudoku : CustomMainGameScript
         bussesFound = 0;
 
         usedBusIndexes[0] = rndBus.getRandom();
-        int lineIndex = Random.Range(0, 2);
+        int lineIndex = Random.Range(0, 3);
         int busIndex = rndRightBus.getRandom();
 
         rightBusses[busIndex].setCurrentChildIndex(usedBusIndexes[0]);
@@ -109,7 +109,7 @@ public class BusSudoku : CustomMainGameScript
         }
 
         usedBusIndexes[1] = rndBus.getRandom();
-        lineIndex = Random.Range(3, 5);
+        lineIndex = Random.Range(3, 6);
         busIndex = rndRightBus.getRandom();
         rightBusses[busIndex].setCurrentChildIndex(usedBusIndexes[1]);
         for (int i = 3; i <= 5; i++)
@@ -122,7 +122,7 @@ public class BusSudoku : CustomMainGameScript
         }
 
         usedBusIndexes[2] = rndBus.getRandom();
-        lineIndex = Random.Range(6, 8);
+        lineIndex = Random.Range(6, 9);
         busIndex = rndRightBus.getRandom();
         rightBusses[busIndex].setCurrentChildIndex(usedBusIndexes[2]);
         for (int i = 6; i <= 8; i++)
