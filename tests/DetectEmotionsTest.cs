@@ -5,8 +5,10 @@ using Xunit;
 
 public class DetectEmotionsTest : GameTest
 {
-    [Fact]
-    public void FindsBothEmotionsOfThreePicturesWhileAWrongFaceSlidesAway()
+    [Theory]
+    [InlineData(6)]
+    [InlineData(3)]
+    public void FindsBothEmotionsOfThreePicturesWhileAWrongFaceSlidesAway(int pictures)
     {
         DetectEmotions game = new GameObject("game").AddComponent<DetectEmotions>();
         game._goodFXClip = Clip("good");
@@ -16,13 +18,13 @@ public class DetectEmotionsTest : GameTest
         game.endGameEffect = Effect("end");
         string[] emotions = { "sad", "angry", "scared", "calm", "happy", "proud" };
         game.faces = Enumerable.Range(0, 4).Select(i => Seq("face" + i, null, emotions)).ToArray();
-        game.picture = Seq("picture", null, 6);
+        game.picture = Seq("picture", null, pictures);
         int[][] pairs = { new[] { 0, 4 }, new[] { 1, 2 }, new[] { 3, 5 }, new[] { 4, 0 }, new[] { 5, 3 }, new[] { 2, 1 } };
         game.emotionsList = game.picture.children.Select((p, i) => p.AddComponent<EmotionsList>()).ToArray();
         for (int i = 0; i < 6; i++)
         {
-            game.emotionsList[i].emotion1Index = pairs[i][0];
-            game.emotionsList[i].emotion2Index = pairs[i][1];
+            game.emotionsList[i % pictures].emotion1Index = pairs[i][0];
+            game.emotionsList[i % pictures].emotion2Index = pairs[i][1];
             game.faces[i % 4].transform.position = new Vector3(i % 4 < 2 ? -4f : 4f, i % 2 * 2f);
         }
 

@@ -40,6 +40,7 @@ public class RotatingAroundNumberTest : GameTest
             Assert.Equal(3, game.elementColors.Select(c => c.CurrentChild.name).Distinct().Count());
             GameObject right = game.elements[System.Array.IndexOf(counts, 1)];
             TapGroup(game.elements, right, game.fill, ask == 0);
+            Assert.Equal(1f, game.fill.localScale.z);
         }
         Until(() => game == null);
         Assert.Equal("END GAME GOOD!", log.Last());

@@ -163,7 +163,7 @@ public class RotatingAroundNumber : CustomMainGameScript
                     target.transform.DOScale(Vector3.zero,0.5f).SetEase(Ease.InOutQuad);
                     target.transform.DOMove(numberTransform.position, 0.5f).SetEase(Ease.Linear).OnComplete(()=>
                     {
-                        fill.localScale = new Vector3(fill.localScale.x, fill.localScale.y + fillAmount, fill.localRotation.z);
+                        fill.localScale = new Vector3(fill.localScale.x, fill.localScale.y + fillAmount, fill.localScale.z);
                         if (fill.localScale.y >= 0.82f)
                         {
                             for (int i = 0; i < elementRotationControllers.Length; i++)

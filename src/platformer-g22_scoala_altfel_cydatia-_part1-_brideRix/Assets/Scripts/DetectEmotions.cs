@@ -65,7 +65,7 @@ public class DetectEmotions : CustomMainGameScript {
 		}
 		picture.transform.localScale = Vector3.zero;
 
-		rndFace = new Randomizer(faces[0].children, true);
+		rndFace = new Randomizer(picture.children, true);
 		rndSadderFace = new Randomizer(0, 2, true);
 		rndHappierFace = new Randomizer(3, faces[0].children.Length - 1, true);
 
