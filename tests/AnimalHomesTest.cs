@@ -58,6 +58,14 @@ public class AnimalHomesTest : GameTest
                 Host.Run(2.1f);
                 Assert.Equal(0.3f, animal.transform.localScale.x);
                 Assert.Equal(home.transform, animal.transform.parent);
+                if (round == 0 && i == 0)
+                {
+                    // The animal at home and its home tapped again: it is not led home twice.
+                    Host.Tap(animal.gameObject);
+                    Host.Tap(home.gameObject);
+                    Assert.Equal(0, Clones("good"));
+                    Host.Tap(home.gameObject);
+                }
             }
         }
         Until(() => game == null);

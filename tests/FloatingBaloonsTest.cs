@@ -28,6 +28,18 @@ public class FloatingBaloonsTest : GameTest
         bool badTapped = false;
         for (int popped = 0; popped < 15;)
         {
+            if (popped == 4)
+            {
+                // The fifth right balloon and another tapped at once: the face changes once.
+                GameObject[] two = null;
+                Until(() => (two = Object.FindObjectsOfType<GameObject>().Where(b => b.name == "baloon(Clone)" && Shown(b) && b.transform.position.y < 5f
+                    && Showing(b.transform.GetChild(1).gameObject) == Showing(game.askedFace.gameObject)).ToArray()).Length > 1);
+                two.ToList().ForEach(Host.Tap);
+                Until(() => two.All(b => b == null));
+                Assert.Equal(1, Clones("bigGood"));
+                popped++;
+                continue;
+            }
             GameObject baloon = null;
             Until(() => game.askedFace.transform.localScale.x == 1f && Clones("good") + Clones("bigGood") == 0
                 && (baloon = ShownClone("baloon", b => b.transform.position.y < 0f)) != null);

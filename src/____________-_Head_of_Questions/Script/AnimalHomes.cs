@@ -257,7 +257,7 @@ public class AnimalHomes : CustomMainGameScript
 
     private void AnimalClicked(ObjectSequence target, MouseEventType type)
     {
-        if (type == MouseEventType.MouseDown && canClick && !alreadyClicked.Contains(target))
+        if (type == MouseEventType.MouseDown && canClick && !alreadyClicked.Contains(target) && target.transform.parent == null)
         {
             int i = System.Array.IndexOf(animals, target);
             if (holeSelected == null)

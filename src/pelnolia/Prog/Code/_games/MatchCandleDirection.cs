@@ -272,7 +272,7 @@ public class MatchCandleDirection : CustomMainGameScript
     }
 
     /// <summary>
-    /// Holds and provides all permutations of the sequence [0, 1, 2]
+    /// Holds and provides all permutations of the sequence [1, 2, 3]
     /// except [1, 2, 3] diağonal ascending and [3, 2, 1] diagonal descending orders
     /// </summary>
     public class CandleRandomizer
@@ -306,7 +306,7 @@ public class MatchCandleDirection : CustomMainGameScript
         private void GenerateSequences()
         {
             Sequences = new List<int[]>();
-            int[] sequence = new int[] { 0, 1, 2 };
+            int[] sequence = new int[] { 1, 2, 3 };
             Sequences.Add(sequence);
 
             while (NextPermutation(sequence))

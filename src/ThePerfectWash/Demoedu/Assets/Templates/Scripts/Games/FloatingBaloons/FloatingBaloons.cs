@@ -186,7 +186,7 @@ public class FloatingBaloons : CustomMainGameScript {
 
 						ballonsPoped ++;
 
-						if(ballonsPoped >= baloonsToPopPerFace){
+						if(ballonsPoped == baloonsToPopPerFace){
 
 							if(!rndFace.randomRule.hasNumbersLeft()){
 								EndGame();
