@@ -128,6 +128,10 @@ namespace Assets.Scripts
                     target.transform.DOScale(Vector3.zero, 0.5f).SetEase(Ease.Linear);
                     target.transform.DOMove(bowlMiddlePosition.position, 0.5f).SetEase(Ease.Linear).OnComplete(() => {
                         Destroy(target.gameObject);
+                        if (asked >= toAsk)
+                        {
+                            return;
+                        }
 
                         saladFillTransform.localScale = new Vector3(1.0f,
                             saladFillTransform.localScale.y + fillIncreaseAmount, 1.0f);

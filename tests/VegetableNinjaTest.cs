@@ -29,9 +29,10 @@ public class VegetableNinjaTest : GameTest
         bool badTapped = false;
         for (int good = 0; good < 15;)
         {
-            GameObject element = null;
+            GameObject element = null, second = null;
             Until(() => game.elementEffects.All(e => Clones(e.name) == 0)
-                && (element = ShownClone("element", e => !tapped.Contains(e) && (Showing(e) == "good" || !badTapped))) != null);
+                && (element = ShownClone("element", e => !tapped.Contains(e) && (Showing(e) == "good" || !badTapped))) != null
+                && (good < 14 || (second = ShownClone("element", e => e != element && Showing(e) == "good")) != null));
             tapped.Add(element);
             bool isGood = Showing(element) == "good";
             string look = Showing(element.transform.GetChild(isGood ? 0 : 1).gameObject);
@@ -40,6 +41,10 @@ public class VegetableNinjaTest : GameTest
             {
                 Assert.Equal("Good click!", log.Last());
                 Assert.Equal(1, Clones(look + "FX"));
+                if (good == 14)
+                {
+                    Host.Tap(second);
+                }
                 float fill = game.saladFillTransform.localScale.y;
                 Until(() => element == null);
                 Assert.True(game.saladFillTransform.localScale.y > fill);
@@ -57,6 +62,8 @@ public class VegetableNinjaTest : GameTest
         Assert.True(badTapped);
         Until(() => game == null);
         Assert.Equal("END GAME GOOD!", log.Last());
+        Host.Run(1f);
+        Assert.Single(log, "END GAME GOOD!");
         Assert.Equal(1f, game.saladFillTransform.localScale.y, 3);
     }
 }
