@@ -29,14 +29,16 @@ public class AnimalHomesTest : GameTest
         game.animalHighlights = Rows("highlight");
         game.animalSmileys = Rows("smiley");
         game.holeHighlights = Rows("homeHighlight");
-        game.holeGoInPosition = Rows("goIn");
+        game.holeGoInPosition = game.holes.Select(h => Row(h.children.Select(c => Obj("goIn", c.transform, h.transform.position.x, 1f)).ToArray())).ToArray();
         game.animalAnimators = Enumerable.Range(0, 3).Select(i => new MultiDimensionalAnimatorArray(3)
             { elements = Enumerable.Range(0, 3).Select(j => new GameObject("animator").AddComponent<Animator>()).ToArray() }).ToArray();
 
         Host.Frame();
         for (int round = 0; round < 3; round++)
         {
-            Until(() => game.animals.All(a => a.transform.position.y == -3f) && game.holes.All(h => h.transform.position.y == 2f));
+            // Round two is played while the animals and homes still slide in.
+            Until(() => round == 1 ? game.animals.All(a => a.transform.parent == null)
+                : game.animals.All(a => a.transform.position.y == -3f) && game.holes.All(h => h.transform.position.y == 2f));
             Assert.Single(game.animals.Select(a => a.CurrentChildIndex).Distinct());
             for (int i = 0; i < 3; i++)
             {
@@ -58,6 +60,7 @@ public class AnimalHomesTest : GameTest
                 Host.Run(2.1f);
                 Assert.Equal(0.3f, animal.transform.localScale.x);
                 Assert.Equal(home.transform, animal.transform.parent);
+                Assert.Equal(home.transform.position.y + 1f, animal.transform.position.y, 3);
                 if (round == 0 && i == 0)
                 {
                     // The animal at home and its home tapped again: it is not led home twice.

@@ -244,7 +244,7 @@ public class AnimalHomes : CustomMainGameScript
                     animalSelected.transform.DOScale(0.3f, animalMoveTime).SetEase(Ease.OutBack);
                     animalSelected.transform.DOPunchRotation(Vector3.one * 5f, animalMoveTime, 5, 10);
                     animalSelected.transform.parent = target.transform;
-                    animalSelected.transform.DOMove(holeGoInPosition[i][target.CurrentChildIndex].transform.position, animalMoveTime).SetEase(Ease.InBack).OnComplete(AnimalMoveDone);
+                    animalSelected.transform.DOLocalMove(target.transform.InverseTransformPoint(holeGoInPosition[i][target.CurrentChildIndex].transform.position), animalMoveTime).SetEase(Ease.InBack).OnComplete(AnimalMoveDone);
                     animalSelected = null;
                 }
                 else
@@ -313,7 +313,7 @@ public class AnimalHomes : CustomMainGameScript
                     target.transform.DOScale(0.3f, animalMoveTime).SetEase(Ease.OutBack);
                     target.transform.DOPunchRotation(Vector3.one * 5f, animalMoveTime, 5, 10);
                     target.transform.parent = holeSelected.transform;
-                    target.transform.DOMove(holeGoInPosition[j][holeSelected.CurrentChildIndex].transform.position, animalMoveTime).SetEase(Ease.InBack).OnComplete(AnimalMoveDone);
+                    target.transform.DOLocalMove(holeSelected.transform.InverseTransformPoint(holeGoInPosition[j][holeSelected.CurrentChildIndex].transform.position), animalMoveTime).SetEase(Ease.InBack).OnComplete(AnimalMoveDone);
                     holeSelected = null;
                 }
                 else
