@@ -226,8 +226,8 @@ public class AnimalHomes : CustomMainGameScript
             else
             {
                 //Animal selected
-                string animal = target.name.ToLower().Split('_')[1];
-                string hole = animalSelected.name.ToLower().Split('_')[1];
+                string hole = target.name.ToLower().Split('_')[1];
+                string animal = animalSelected.name.ToLower().Split('_')[1];
                 if (animal == hole)
                 {
                     canClick = false;

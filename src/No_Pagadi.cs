@@ -95,13 +95,13 @@ public class No_Pagadi : CustomMainGameScript
         yield return new WaitForSeconds(spawnTime);
         GameObject egg = Instantiate(eggPrefab, spawnPoints[eggPosition].position, Quaternion.identity);
         spawnEggList.Add(egg);
-        float notMyTime = eggMoveTime;
+        float fallTime = eggMoveTime;
         if (eggPosition == basketPositionIndex)
         {
-            notMyTime = eggMoveTime / 3f;
+            fallTime = eggMoveTime / 3f;
         }
         egg.GetComponent<EggController>().positionIndex = eggPosition;
-        egg.transform.DOMoveY(basket.transform.position.y, notMyTime).SetEase(Ease.Linear).OnComplete(delegate {
+        egg.transform.DOMoveY(basket.transform.position.y, fallTime).SetEase(Ease.Linear).OnComplete(delegate {
             chickens[egg.GetComponent<EggController>().positionIndex].Play("sleep");
             ParticleSystemCleaner badEffectClone = Instantiate(badEffect, egg.transform.position, Quaternion.identity);
             GameObject brokenEgg = Instantiate(brokenEggPrefab, egg.transform.position, Quaternion.identity);

@@ -168,7 +168,7 @@ namespace Assets.Scripts
             
         }
 
-        private void LaunchElement(ObjectSequence spawnedElement, float speed)
+        private void LaunchElement(ObjectSequence spawnedElement, float duration)
         {
             Vector3 elementPosition = spawnedElement.transform.position;
             float oppositeX = -1.0f * elementPosition.x;
@@ -176,7 +176,7 @@ namespace Assets.Scripts
             Vector3 endMovement = new Vector3(oppositeX, elementPosition.y, elementPosition.z);
             
             spawnedElement.transform.DOJump(endMovement, Random.Range(jumpPowerMin, jumpPowerMax), 1,
-                speed).SetEase(Ease.InOutQuad).OnComplete(()=> {
+                duration).SetEase(Ease.InOutQuad).OnComplete(()=> {
                     
                     spawnedElement.transform.DOKill();
                     Destroy(spawnedElement.gameObject);

@@ -70,8 +70,8 @@ public class RotatingAroundNumberTwo : CustomMainGameScript
 
     private void DoAsk()
     {
-        int asked;
-        bool isCenter = false;
+        int number;
+        bool hasSetObTarget = false;
         for (int i = 0; i < elements.Length; i++)
         {
             if (elements[i].transform.position != elementOriginalPositions[i])
@@ -84,28 +84,28 @@ public class RotatingAroundNumberTwo : CustomMainGameScript
                 elementObjects[i][j].gameObject.SetActive(false);
             }
 
-            if (!isCenter)
+            if (!hasSetObTarget)
             {
-                asked = rndNumber.getRandom(false);
-                if (asked == numberInCenter)
+                number = rndNumber.getRandom(false);
+                if (number == numberInCenter)
                 {
-                    isCenter = true;
+                    hasSetObTarget = true;
                 }
             }
             else
             {
                 do
                 {
-                    asked = rndNumber.getRandom(false);
+                    number = rndNumber.getRandom(false);
                 }
-                while (asked == numberInCenter);
+                while (number == numberInCenter);
             }
 
-            for (int j = 0; j < asked; j++)
+            for (int j = 0; j < number; j++)
             {
                 elementObjects[i][j].gameObject.SetActive(true);
             }
-            elementRotationControllers[i].SetNumberOfElements(asked);
+            elementRotationControllers[i].SetNumberOfElements(number);
             elements[i].transform.DOScale(Vector3.one * 0.7f, 1f).SetEase(Ease.InOutQuad);
         }
 

@@ -241,8 +241,8 @@ public class ColorizePlane : CustomMainGameScript {
             else
             {
                 int selectedPlaneIndex = Array.IndexOf(leftPlanePartRenderers, leftPlanePartRenderers[planePartIndex]);
-                int correctCreyonIndex = Array.IndexOf(creyonRenderers, creyonSelected);
-                if (leftPlanePartColorIndexes[selectedPlaneIndex] == correctCreyonIndex)
+                int selectedCreyonIndex = Array.IndexOf(creyonRenderers, creyonSelected);
+                if (leftPlanePartColorIndexes[selectedPlaneIndex] == selectedCreyonIndex)
                 {
                     canClick = false;
 
@@ -252,7 +252,7 @@ public class ColorizePlane : CustomMainGameScript {
 
                     ChangeAlpha(creyonSelected, 1);
                     creyonSelected = null;
-                    tempRenderer.color = creyonColors[correctCreyonIndex];
+                    tempRenderer.color = creyonColors[selectedCreyonIndex];
                     planeParts[planePartIndex].GetComponent<MouseEventSystem>().MouseEvent -= PlanePartClicked;
                     CheckForEndGame();
                 }

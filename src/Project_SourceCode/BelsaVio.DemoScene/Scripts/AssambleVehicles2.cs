@@ -43,7 +43,7 @@ public class AssambleVehicles2 : CustomMainGameScript
 
     private int level;
     private float whiteHalfVehicleOriginalPosX;
-    private Vector3[] coloredHalfVehicleOriginalPosX;
+    private Vector3[] coloredHalfVehicleOriginalPositions;
     private int vehicleIndex;
     private int goodIndex;
     private SpriteRenderer fullVehicleRenderer;
@@ -65,10 +65,10 @@ public class AssambleVehicles2 : CustomMainGameScript
         _badFXSoundclip = _sManager.addSound(_badFXClip, "SFX");
         
         
-        coloredHalfVehicleOriginalPosX = new Vector3[coloredHalfVehicles.Length];
+        coloredHalfVehicleOriginalPositions = new Vector3[coloredHalfVehicles.Length];
         for (int i = 0; i < coloredHalfVehicles.Length; i++)
         {
-            coloredHalfVehicleOriginalPosX[i] = coloredHalfVehicles[i].transform.position;
+            coloredHalfVehicleOriginalPositions[i] = coloredHalfVehicles[i].transform.position;
             coloredHalfVehicles[i].transform.position = new Vector3(12f,
                 coloredHalfVehicles[i].transform.position.y);
             coloredHalfVehicles[i].gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += ColoredHalfVehicleClicked;
@@ -133,21 +133,21 @@ public class AssambleVehicles2 : CustomMainGameScript
             }
             else
             {
-                int temp;
+                int wrongVehicleIndex;
                 do
                 {
-                    temp = r.getRandom();
-                } while (indexes.Contains(temp));
+                    wrongVehicleIndex = r.getRandom();
+                } while (indexes.Contains(wrongVehicleIndex));
 
-                indexes.Add(temp);
-                coloredHalfVehicles[i].setCurrentChildIndex(temp);
+                indexes.Add(wrongVehicleIndex);
+                coloredHalfVehicles[i].setCurrentChildIndex(wrongVehicleIndex);
             }
         }
         
 
         for (int i = 0; i < coloredHalfVehicles.Length; i++)
         {
-            coloredHalfVehicles[i].transform.DOMoveX(coloredHalfVehicleOriginalPosX[i].x, moveTime).SetEase(Ease.Linear);
+            coloredHalfVehicles[i].transform.DOMoveX(coloredHalfVehicleOriginalPositions[i].x, moveTime).SetEase(Ease.Linear);
         }
 
         whiteHalfVehicle.transform.DOMoveX(whiteHalfVehicleOriginalPosX, moveTime)
@@ -187,11 +187,11 @@ public class AssambleVehicles2 : CustomMainGameScript
                         .OnComplete(() =>
                         {
                             // Fade Halfs
-                            SpriteRenderer r1 = whiteHalfVehicle.CurrentChild.GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>();
-                            SpriteRenderer r2 = target.CurrentChild.GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>();
+                            SpriteRenderer whiteHalfRenderer = whiteHalfVehicle.CurrentChild.GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>();
+                            SpriteRenderer coloredHalfRenderer = target.CurrentChild.GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>();
 
-                            r1.DOFade(0f, moveTime/3).SetEase(Ease.Linear);
-                            r2.DOFade(0f, moveTime/3).SetEase(Ease.Linear);
+                            whiteHalfRenderer.DOFade(0f, moveTime/3).SetEase(Ease.Linear);
+                            coloredHalfRenderer.DOFade(0f, moveTime/3).SetEase(Ease.Linear);
                             
                             // full vehicle
                             fullVehicle.gameObject.SetActive(true);
@@ -230,7 +230,7 @@ public class AssambleVehicles2 : CustomMainGameScript
         {
             for (int i = 0; i < coloredHalfVehicles.Length; i++)
                 coloredHalfVehicles[i].transform.position = new Vector3(12f,
-                    coloredHalfVehicleOriginalPosX[i].y);
+                    coloredHalfVehicleOriginalPositions[i].y);
 
             whiteHalfVehicle.transform.position = new Vector3(-12f,
                 whiteHalfVehicle.transform.position.y);

@@ -91,8 +91,8 @@ public class ChickenEggsMatch : CustomMainGameScript
     {
         currentLevel = level;
 
-        Randomizer r1 = level == 1 ? new Randomizer(eggs) : new Randomizer(0, 1);
-        Randomizer halfShapeIndex = new Randomizer(eggs);
+        Randomizer rndEgg = level == 1 ? new Randomizer(eggs) : new Randomizer(0, 1);
+        Randomizer rndHalfShape = new Randomizer(eggs);
         Randomizer r2 = new Randomizer(chickens);
         
         Vector3[] chickenPos = new Vector3[chickens.Length];
@@ -107,21 +107,21 @@ public class ChickenEggsMatch : CustomMainGameScript
         {
             int index;
             int shapeIndex;
-            string temp;
+            string key;
             Sprite shapeDownSprite;
 
             var egg = eggs[i];
-            shapeIndex = halfShapeIndex.getRandom();
+            shapeIndex = rndHalfShape.getRandom();
             do
             {
-                index = r1.getRandom();
+                index = rndEgg.getRandom();
 
                 // half shape index
                 shapeDownSprite = shapesDown[shapeIndex];
-                temp = $"{index.ToString()}_{shapeDownSprite.name.ToString()}";
-            } while (keys.Contains(temp));
+                key = $"{index.ToString()}_{shapeDownSprite.name.ToString()}";
+            } while (keys.Contains(key));
 
-            keys.Add(temp);
+            keys.Add(key);
             egg.Init(index, level, shapeDownSprite);
             
             GameObject chicken = chickens[i];
@@ -134,9 +134,9 @@ public class ChickenEggsMatch : CustomMainGameScript
         }
     }
 
-    private void SpawnChickenEggsHalf(int index, int i, int level, int shapeIndex)
+    private void SpawnChickenEggsHalf(int index, int chickenIndex, int level, int shapeIndex)
     {
-        Transform halfEgg = Instantiate(chickenHalfEggPrefab.transform, chickens[i].transform);
+        Transform halfEgg = Instantiate(chickenHalfEggPrefab.transform, chickens[chickenIndex].transform);
         halfEgg.gameObject.SetActive(true);
         float x = 0.2f;
         float y = 2f;
@@ -281,10 +281,10 @@ public class ChickenEggsMatch : CustomMainGameScript
     private void MoveHalfEgg()
     {
         canClick = false;
-        Transform hY = clickedHalfEgg.GetHalfEggTransform();
+        Transform halfEgg = clickedHalfEgg.GetHalfEggTransform();
         Transform t = GetChickenHalfTransform();
 
-        t.DOMove(hY.position, 0.5f).OnComplete(() => { MoveComplete(t); });
+        t.DOMove(halfEgg.position, 0.5f).OnComplete(() => { MoveComplete(t); });
     }
 
     private void MoveComplete(Transform target)

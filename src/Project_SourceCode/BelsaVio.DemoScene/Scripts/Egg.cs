@@ -47,9 +47,9 @@ public class Egg : ObjectSequence
     public void MakeFull(Sprite upSprite, int level)
     {
         SavedComponents[(int)CurrentChildIndex].GetComponent<ObjectSequence>().setCurrentChildIndex(0);
-        GameObject si = currentEgg.CurrentChild.transform.GetChild(0).gameObject;
-        si.SetActive(level > 1);
-        si.GetComponent<SpriteRenderer>().sprite = upSprite;
+        GameObject shape = currentEgg.CurrentChild.transform.GetChild(0).gameObject;
+        shape.SetActive(level > 1);
+        shape.GetComponent<SpriteRenderer>().sprite = upSprite;
     }
 
     public Transform GetHalfEggTransform()

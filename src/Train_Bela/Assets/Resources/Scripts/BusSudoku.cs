@@ -95,40 +95,40 @@ public class BusSudoku : CustomMainGameScript
         bussesFound = 0;
 
         usedBusIndexes[0] = rndBus.getRandom();
-        int lineIndex = Random.Range(0, 3);
+        int hiddenBusIndex = Random.Range(0, 3);
         int busIndex = rndRightBus.getRandom();
 
         rightBusses[busIndex].setCurrentChildIndex(usedBusIndexes[0]);
         for (int i = 0; i <= 2; i++)
         {
             sudokuBusses[i].setCurrentChildIndex(usedBusIndexes[0]);
-            if (i == lineIndex)
+            if (i == hiddenBusIndex)
             {
                 sudokuBusses[i].CurrentChild.GetComponent<SpriteRenderer>().enabled = false;
             }
         }
 
         usedBusIndexes[1] = rndBus.getRandom();
-        lineIndex = Random.Range(3, 6);
+        hiddenBusIndex = Random.Range(3, 6);
         busIndex = rndRightBus.getRandom();
         rightBusses[busIndex].setCurrentChildIndex(usedBusIndexes[1]);
         for (int i = 3; i <= 5; i++)
         {
             sudokuBusses[i].setCurrentChildIndex(usedBusIndexes[1]);
-            if (i == lineIndex)
+            if (i == hiddenBusIndex)
             {
                 sudokuBusses[i].CurrentChild.GetComponent<SpriteRenderer>().enabled = false;
             }
         }
 
         usedBusIndexes[2] = rndBus.getRandom();
-        lineIndex = Random.Range(6, 9);
+        hiddenBusIndex = Random.Range(6, 9);
         busIndex = rndRightBus.getRandom();
         rightBusses[busIndex].setCurrentChildIndex(usedBusIndexes[2]);
         for (int i = 6; i <= 8; i++)
         {
             sudokuBusses[i].setCurrentChildIndex(usedBusIndexes[2]);
-            if (i == lineIndex)
+            if (i == hiddenBusIndex)
             {
                 sudokuBusses[i].CurrentChild.GetComponent<SpriteRenderer>().enabled = false;
             }
@@ -234,8 +234,8 @@ public class BusSudoku : CustomMainGameScript
                     {
                         alreadyClicked = new List<ObjectSequence>();
                         _clickFXSoundclip.Play();
-                        int cod9 = System.Array.IndexOf(sudokuBusses, sudokuBusSelected.transform.parent.gameObject.GetComponent<ObjectSequence>());
-                        busSquares[cod9].setCurrentChildIndex(0);
+                        int lastSquareIndex = System.Array.IndexOf(sudokuBusses, sudokuBusSelected.transform.parent.gameObject.GetComponent<ObjectSequence>());
+                        busSquares[lastSquareIndex].setCurrentChildIndex(0);
                         sudokuBusSelected = target.CurrentChild.GetComponent<SpriteRenderer>();
                         busSquares[busSquareIndex].setCurrentChildIndex(1);
                     }
@@ -245,16 +245,16 @@ public class BusSudoku : CustomMainGameScript
             {
 
                 ObjectSequence rightBusParent = rightBusSelected.transform.parent.gameObject.GetComponent<ObjectSequence>();
-                SpriteRenderer sudokuBusSelected = target.CurrentChild.GetComponent<SpriteRenderer>();
+                SpriteRenderer sudokuBusRenderer = target.CurrentChild.GetComponent<SpriteRenderer>();
                 if(target.CurrentChildIndex == rightBusParent.CurrentChildIndex)
                 {
-                    if (!sudokuBusSelected.enabled)
+                    if (!sudokuBusRenderer.enabled)
                     {
                         canClick = false;
                         _goodFXSoundclip.Play();
                         Instantiate(goodEffect, target.transform.position, Quaternion.identity);
                         ChangeAlpha(rightBusSelected, 1f);
-                        sudokuBusSelected.enabled = true;
+                        sudokuBusRenderer.enabled = true;
                         rightBusSelected = null;
                         CheckForEndGame();
                     }

@@ -161,32 +161,32 @@ public class FeedTheAnimals : CustomMainGameScript
             foodSequence.setCurrentChildIndex(1);
         }
 
-        var treeFood = TransformExtension.GetChildrenAsGameObjects(foodSequence.CurrentChild.transform);
+        var foods = TransformExtension.GetChildrenAsGameObjects(foodSequence.CurrentChild.transform);
 
-        var positionOneFood = treeFood[0].transform.localPosition;
+        var positionOneFood = foods[0].transform.localPosition;
         if (positionOneFood.y != 0.95f)
         {
-            treeFood[0].transform.localPosition = new Vector3(positionOneFood.x, 0.95f, positionOneFood.z);
+            foods[0].transform.localPosition = new Vector3(positionOneFood.x, 0.95f, positionOneFood.z);
         }
 
-        foodNumberAsked = Random.Range(1, treeFood.Length + 1);
+        foodNumberAsked = Random.Range(1, foods.Length + 1);
         
-        for (int i = 0; i < treeFood.Length; ++i)
+        for (int i = 0; i < foods.Length; ++i)
         {
             if (i < foodNumberAsked)
             {
-                treeFood[i].SetActive(true);
+                foods[i].SetActive(true);
             }
             else
             {
-                treeFood[i].SetActive(false);
+                foods[i].SetActive(false);
             }
         }
 
         if (foodNumberAsked == 1)
         {
-            positionOneFood = treeFood[0].transform.localPosition;
-            treeFood[0].transform.localPosition = new Vector3(positionOneFood.x, 0.33f, positionOneFood.z);
+            positionOneFood = foods[0].transform.localPosition;
+            foods[0].transform.localPosition = new Vector3(positionOneFood.x, 0.33f, positionOneFood.z);
         }
 
 

@@ -134,7 +134,7 @@ public class VegetablePlaceSelectGame : CustomMainGameScript
         Debug.Log("goodPlaceIndex: " +goodPlaceIndex);
         _selectedVegetablePlace = allBoxes[goodPlaceIndex].gameObject;
 
-        ObjectSequence goodVegetablePrefab = Instantiate(_vegetablePrefab,
+        ObjectSequence goodVegetable = Instantiate(_vegetablePrefab,
             _selectedVegetablePlace.transform);
 
         if(_vegetableRandom.randomRule.hasNumbersLeft() == false){
@@ -142,43 +142,43 @@ public class VegetablePlaceSelectGame : CustomMainGameScript
         }
         do
         {
-            goodVegetablePrefab.setCurrentChildIndex(_vegetableRandom.getRandom(false));
-        } while (goodVegetablePrefab.CurrentChildIndex == lastGoodVegetableIndex);
+            goodVegetable.setCurrentChildIndex(_vegetableRandom.getRandom(false));
+        } while (goodVegetable.CurrentChildIndex == lastGoodVegetableIndex);
 
-        lastGoodVegetableIndex = goodVegetablePrefab.CurrentChildIndex;
+        lastGoodVegetableIndex = goodVegetable.CurrentChildIndex;
         
-        goodVegetablePrefab.transform.localPosition = Vector3.zero;
+        goodVegetable.transform.localPosition = Vector3.zero;
 
-        goodVegetablePrefab.gameObject.GetComponent<VegetableType>().isGoodPosition = true;
+        goodVegetable.gameObject.GetComponent<VegetableType>().isGoodPosition = true;
 
-        Randomizer bVegetableRandom = new Randomizer(_vegetablePrefab.children, false);
-        bVegetableRandom.randomRule.addBlock(_vegetableRandom.randomRule.getLastBlock());
+        Randomizer badVegetableRandom = new Randomizer(_vegetablePrefab.children, false);
+        badVegetableRandom.randomRule.addBlock(_vegetableRandom.randomRule.getLastBlock());
 
-        int bOneIndex = 0;
+        int badOneIndex = 0;
         //here we do the extra when asking for the good vegetable position
-        float goodPosX = goodVegetablePrefab.transform.position.x;
+        float goodPosX = goodVegetable.transform.position.x;
 
         if (goodPosX < 0.0f || goodPosX > 0.0f)
         {
             //the vegetable is on the left side or right side
-            _askedVegetableString = goodVegetablePrefab.CurrentChild.name + " de langa cos";
-            vegetableIndex = (int)goodVegetablePrefab.CurrentChildIndex * 2;
+            _askedVegetableString = goodVegetable.CurrentChild.name + " de langa cos";
+            vegetableIndex = (int)goodVegetable.CurrentChildIndex * 2;
             if (_levelIndex == 0)
-                bOneIndex =0;
+                badOneIndex =0;
             else
             {
-                bOneIndex = UnityEngine.Random.Range(0.0f, 1.0f) > 0.5f ? 0:1;
+                badOneIndex = UnityEngine.Random.Range(0.0f, 1.0f) > 0.5f ? 0:1;
             }
         }
         else
         {
-            _askedVegetableString = goodVegetablePrefab.CurrentChild.name + " din cos";
-            vegetableIndex = (int)goodVegetablePrefab.CurrentChildIndex * 2 + 1;
+            _askedVegetableString = goodVegetable.CurrentChild.name + " din cos";
+            vegetableIndex = (int)goodVegetable.CurrentChildIndex * 2 + 1;
             if (_levelIndex == 0)
-                bOneIndex = UnityEngine.Random.Range(0.0f, 1.0f) > 0.5f ? 1 : 2;
+                badOneIndex = UnityEngine.Random.Range(0.0f, 1.0f) > 0.5f ? 1 : 2;
             else
             {
-                bOneIndex = UnityEngine.Random.Range(0.0f, 1.0f) > 0.5f ? 2 : 3;
+                badOneIndex = UnityEngine.Random.Range(0.0f, 1.0f) > 0.5f ? 2 : 3;
             }
         }
         Debug.Log(_askedVegetableString);
@@ -192,15 +192,15 @@ public class VegetablePlaceSelectGame : CustomMainGameScript
                 instantiatedVegetable =
                 Instantiate(_vegetablePrefab, allBoxes[i]);
                 instantiatedVegetable.transform.localPosition = Vector3.zero;
-                if (i == bOneIndex)
+                if (i == badOneIndex)
                 {
-                    instantiatedVegetable.setCurrentChildIndex(goodVegetablePrefab.CurrentChildIndex);
+                    instantiatedVegetable.setCurrentChildIndex(goodVegetable.CurrentChildIndex);
                 }else
-                    instantiatedVegetable.setCurrentChildIndex(bVegetableRandom.getRandom(false));
+                    instantiatedVegetable.setCurrentChildIndex(badVegetableRandom.getRandom(false));
             }
             else
             {
-                instantiatedVegetable = goodVegetablePrefab;
+                instantiatedVegetable = goodVegetable;
             }
 
             instantiatedVegetable.CurrentChild.AddComponent<MouseEventSystem>().MouseEvent += OnVegetableClick;

@@ -81,7 +81,7 @@ public class FindTheAnimals : CustomMainGameScript {
 
 		rightSideAnimalOriginalPositions = new Vector3[rightSideAnimals.Length];
 
-		int pos;
+		int index;
 		for (int i=0;i<rightSideAnimals.Length;i++) {
 			rightSideAnimals[i].gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += RightSideAnimalClicked;
 			rightSideAnimalOriginalPositions[i] = rightSideAnimals[i].transform.position;
@@ -99,9 +99,9 @@ public class FindTheAnimals : CustomMainGameScript {
 		selectedAnimalIndexes = new List<int>();
 
 		for (int i=0;i<animalsToAsk;i++) {
-			pos = rndAnimal.getRandom();
-			animalShadows[setIndex][pos].SetActive(true);
-			selectedAnimalIndexes.Add(pos);
+			index = rndAnimal.getRandom();
+			animalShadows[setIndex][index].SetActive(true);
+			selectedAnimalIndexes.Add(index);
 		}
 
 
@@ -123,8 +123,8 @@ public class FindTheAnimals : CustomMainGameScript {
 		goodRightAnimalIndex = Random.Range(0, rightSideAnimals.Length);
 
 		//controla que animales se están asiendo
-		List<int> l = new List<int>();
-		l.Add(currentAnimalIndex);
+		List<int> indexes = new List<int>();
+		indexes.Add(currentAnimalIndex);
 
 
 		for (int i = 0; i < rightSideAnimals.Length; i++) {
@@ -139,8 +139,8 @@ public class FindTheAnimals : CustomMainGameScript {
 				int rndAnimalIndex;
 				do{
 					rndAnimalIndex =  rndBadSelectedAnimal.getRandom();
-				} while(l.Contains(rndAnimalIndex));
-				l.Add(rndAnimalIndex);
+				} while(indexes.Contains(rndAnimalIndex));
+				indexes.Add(rndAnimalIndex);
 
 				rightSideAnimals[i].setCurrentChildIndex(selectedAnimalIndexes[rndAnimalIndex]);
 		

@@ -154,9 +154,9 @@ public class FloatingBaloons : CustomMainGameScript {
 
 
 
-		float spawnTime2 = Random.Range(spawnTimeMin, spawnTimeMax);
+		float nextSpawnTime = Random.Range(spawnTimeMin, spawnTimeMax);
 
-		spawnBaloonCoroutine = SpawnBaloonCoroutine(spawnTime2);
+		spawnBaloonCoroutine = SpawnBaloonCoroutine(nextSpawnTime);
 		StartCoroutine(spawnBaloonCoroutine);
 	}
 
