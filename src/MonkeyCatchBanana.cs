@@ -318,7 +318,7 @@ public class MonkeyCatchBanana : CustomMainGameScript
         if (round > roundsToAsk)
         {
             _endGameFXSoundclip.Play();
-            ParticleSystemCleaner effect = Instantiate(endGameEffect, new Vector3(0, 0, 0), Quaternion.identity);
+            ParticleSystemCleaner effect = Instantiate(endGameEffect, Vector3.zero, Quaternion.identity);
             effect.ParticleSystemDone += EndGameEffectDone;
         }
         else

@@ -143,7 +143,7 @@ public class MonsterEatsColoredShapes : CustomMainGameScript
                                 if (!rndMonster.randomRule.hasNumbersLeft())
                                 {
                                     _endGameFXSoundclip.Play();
-                                    ParticleSystemCleaner effect = Instantiate(endGameEffect, new Vector3(0, 0, 0), Quaternion.identity);
+                                    ParticleSystemCleaner effect = Instantiate(endGameEffect, Vector3.zero, Quaternion.identity);
                                     effect.ParticleSystemDone += EndGameEffectDone;
                                 }
                                 else

@@ -66,7 +66,7 @@ public class No_Pagadi : CustomMainGameScript
         ColliderEventSystem ces = basket.AddComponent<ColliderEventSystem>();
         ces.ColliderEntered += BasketColliderEntered;
 
-        fillAmount = 1f / (float)eggsToAsk;
+        fillAmount = 1f / eggsToAsk;
         DoAsk();
     }
 
@@ -103,7 +103,7 @@ public class No_Pagadi : CustomMainGameScript
         egg.GetComponent<EggController>().positionIndex = eggPosition;
         egg.transform.DOMoveY(basket.transform.position.y, fallTime).SetEase(Ease.Linear).OnComplete(delegate {
             chickens[egg.GetComponent<EggController>().positionIndex].Play("sleep");
-            ParticleSystemCleaner badEffectClone = Instantiate(badEffect, egg.transform.position, Quaternion.identity);
+            Instantiate(badEffect, egg.transform.position, Quaternion.identity);
             GameObject brokenEgg = Instantiate(brokenEggPrefab, egg.transform.position, Quaternion.identity);
             _badFXSoundclip.Play();
             brokenEgg.GetComponent<SpriteRenderer>().DOFade(0f, 1f).SetDelay(brokenEggDespawnTime).OnComplete(delegate {
@@ -158,7 +158,7 @@ public class No_Pagadi : CustomMainGameScript
             chickens[other.gameObject.GetComponent<EggController>().positionIndex].Play("sleep");
             other.transform.DOKill();
             _goodFXSoundclip.Play();
-            ParticleSystemCleaner goodEffectClone = Instantiate(goodEffect, other.transform.position, Quaternion.identity);
+            Instantiate(goodEffect, other.transform.position, Quaternion.identity);
             progressBarFill.localScale = new Vector3(progressBarFill.localScale.x + fillAmount, progressBarFill.localScale.y, progressBarFill.localScale.z);
             if (spawnEggList.Contains(other.gameObject))
             {

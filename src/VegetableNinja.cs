@@ -64,7 +64,7 @@ namespace Assets.Scripts
 
             spawnElementTimeMax = moveTime / 2.0f;
 
-            fillIncreaseAmount = 0.8f / (float)toAsk;
+            fillIncreaseAmount = 0.8f / toAsk;
 
             StartGame();
         }
@@ -84,7 +84,7 @@ namespace Assets.Scripts
             if(canClick)
             {
                 var spawnedElement = Instantiate(elementPrefab, elementSpawnPoints[rndSpawnPosition.getRandom()].position, Quaternion.identity);
-                spawnedElement.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += ElementClicked; ;
+                spawnedElement.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += ElementClicked;
 
                 int goodOrBad = rndGoodOrBad.getRandom();
                 spawnedElement.setCurrentChildIndex(goodOrBad);

@@ -147,7 +147,6 @@ public class ColorizePlane : CustomMainGameScript {
                 else
                 {
                     alreadyClicked = new List<GameObject>();
-                    int otherSelectedIndex = Array.IndexOf(creyons, creyonSelected);
                     _clickFXSoundclip.Play();
                     ChangeAlpha(creyonSelected, 1);
                     creyonSelected = target.GetComponent<SpriteRenderer>();

@@ -181,8 +181,7 @@ public class AssambleVehicles2 : CustomMainGameScript
 
                     whiteHalfVehicle.transform.DOMoveX(0f, moveTime/3)
                         .SetEase(Ease.Linear);
-                    Vector3 temp = new Vector3(0f, 0);
-                    target.transform.DOMove(temp, moveTime/3)
+                    target.transform.DOMove(Vector3.zero, moveTime/3)
                         .SetEase(Ease.Linear)
                         .OnComplete(() =>
                         {

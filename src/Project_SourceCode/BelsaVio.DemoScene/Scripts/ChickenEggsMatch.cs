@@ -93,7 +93,6 @@ public class ChickenEggsMatch : CustomMainGameScript
 
         Randomizer rndEgg = level == 1 ? new Randomizer(eggs) : new Randomizer(0, 1);
         Randomizer rndHalfShape = new Randomizer(eggs);
-        Randomizer r2 = new Randomizer(chickens);
         
         Vector3[] chickenPos = new Vector3[chickens.Length];
         for (int i = 0; i < chickens.Length; i++)

@@ -142,8 +142,7 @@ public class DetectEmotions : CustomMainGameScript {
 				faces[anotherIndex].transform.DOMoveX(offsetX, moveTime / 2).SetEase(Ease.InSine);
 				target.transform.DOMoveY(0, moveTime / 2).SetEase(Ease.InSine)
 					.OnComplete(() => {
-						ParticleSystemCleaner tempCleaner = Instantiate(goodEffect, target.transform.position, Quaternion.identity);
-						tempCleaner.ParticleSystemDone += GoodEffectDone;
+						Instantiate(goodEffect, target.transform.position, Quaternion.identity).ParticleSystemDone += GoodEffectDone;
 						});
 
 			} else {
@@ -163,8 +162,7 @@ public class DetectEmotions : CustomMainGameScript {
 			asked++;
 			if (asked >= toAsk) {
 				_endGameFXSoundclip.Play();
-				ParticleSystemCleaner tempCleaner = Instantiate(endGameEffect, Vector3.zero, Quaternion.identity);
-				tempCleaner.ParticleSystemDone += EndGameEffectDone;
+				Instantiate(endGameEffect, Vector3.zero, Quaternion.identity).ParticleSystemDone += EndGameEffectDone;
 			} else {
 				for (int i = 0; i < faces.Length; i++) {
 					float offsetX = (i < 2) ? -12 : 12;

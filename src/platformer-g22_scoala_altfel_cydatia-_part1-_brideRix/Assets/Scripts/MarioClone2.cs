@@ -72,8 +72,7 @@ public class MarioClone2 : CustomMainGameScript {
 
 			Instantiate(goodEffect, car.transform.position, Quaternion.identity);
 
-			ParticleSystemCleaner tempCleaner = Instantiate(endGameEffect, car.transform.position, Quaternion.identity);
-			tempCleaner.ParticleSystemDone += EndGameEffectDone;
+			Instantiate(endGameEffect, car.transform.position, Quaternion.identity).ParticleSystemDone += EndGameEffectDone;
     }
 
 	}

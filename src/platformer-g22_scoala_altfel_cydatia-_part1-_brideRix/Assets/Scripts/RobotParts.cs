@@ -198,8 +198,7 @@ public class RobotParts : CustomMainGameScript {
 		canClick = false;
 		_goodFXSoundclip.Play();
 		target.transform.GetChild(0).gameObject.SetActive(true);
-		ParticleSystemCleaner tempCleaner = Instantiate(goodEffect, target.transform.position, Quaternion.identity);
-		tempCleaner.ParticleSystemDone += GoodEffectDone;
+		Instantiate(goodEffect, target.transform.position, Quaternion.identity).ParticleSystemDone += GoodEffectDone;
 	}
 
 	void BadClick(GameObject target) {
@@ -214,8 +213,7 @@ public class RobotParts : CustomMainGameScript {
 
       if (!rndAskedShape.randomRule.hasNumbersLeft()) {
   			_endGameFXSoundclip.Play();
-  			ParticleSystemCleaner tempCleaner = Instantiate(endGameEffect, Vector3.zero, Quaternion.identity);
-		      tempCleaner.ParticleSystemDone += EndGameEffectDone;
+  			Instantiate(endGameEffect, Vector3.zero, Quaternion.identity).ParticleSystemDone += EndGameEffectDone;
 			} else {
   			DoAsk();
       }

@@ -129,17 +129,15 @@ public class CountAnimals : CustomMainGameScript
                     if (level >= 5)
                     {
                         _endGameFXSoundclip.Play();
-                        ParticleSystemCleaner tmp = Instantiate(endGameEffect, Vector3.zero,
-                        Quaternion.identity) as ParticleSystemCleaner;
-                        tmp.ParticleSystemDone += EndGameEffectDone;
+                        Instantiate(endGameEffect, Vector3.zero,
+                        Quaternion.identity).ParticleSystemDone += EndGameEffectDone;
                     }
                     else
                     {
                         _goodFXSoundclip.Play();
                         //good effect
-                        ParticleSystemCleaner tmp = Instantiate(goodEffect, target.transform.position,
-                        Quaternion.identity) as ParticleSystemCleaner;
-                        tmp.ParticleSystemDone += GoodEffectDone;
+                        Instantiate(goodEffect, target.transform.position,
+                        Quaternion.identity).ParticleSystemDone += GoodEffectDone;
                     }
                 }
             }

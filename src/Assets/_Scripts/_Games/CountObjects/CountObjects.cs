@@ -116,9 +116,8 @@ public class CountObjects : CustomMainGameScript
             {
                 Debug.Log("Good click!");
                 _goodFXSoundclip.Play();
-                ParticleSystemCleaner tmp = Instantiate(goodEffect, target.transform.position,
-                    Quaternion.identity) as ParticleSystemCleaner;
-                tmp.ParticleSystemDone += GoodEffectDone;
+                Instantiate(goodEffect, target.transform.position,
+                    Quaternion.identity).ParticleSystemDone += GoodEffectDone;
             }
             else
             {
@@ -137,9 +136,8 @@ public class CountObjects : CustomMainGameScript
         if (level >= 5)
         {
             _endGameFXSoundclip.Play();
-            ParticleSystemCleaner tmp = Instantiate(endGameEffect, Vector3.zero,
-            Quaternion.identity) as ParticleSystemCleaner;
-            tmp.ParticleSystemDone += EndGameEffectDone;
+            Instantiate(endGameEffect, Vector3.zero,
+            Quaternion.identity).ParticleSystemDone += EndGameEffectDone;
         }
         else
         {

@@ -152,9 +152,8 @@ public class MatchFruits : CustomMainGameScript
                     canClick = false;
                     Debug.Log("Good click!");
                     _goodFXSoundclip.Play();
-                    ParticleSystemCleaner tmp = Instantiate(goodEffect, target.transform.position,
-                    Quaternion.identity) as ParticleSystemCleaner;
-                    tmp.ParticleSystemDone += GoodEffectDone;
+                    Instantiate(goodEffect, target.transform.position,
+                    Quaternion.identity).ParticleSystemDone += GoodEffectDone;
                 }
                 else
                 {
@@ -228,9 +227,8 @@ public class MatchFruits : CustomMainGameScript
         if (level >= 3)
         {
             _endGameFXSoundclip.Play();
-            ParticleSystemCleaner tmp = Instantiate(endGameEffect, Vector3.zero,
-            Quaternion.identity) as ParticleSystemCleaner;
-            tmp.ParticleSystemDone += EndGameEffectDone;
+            Instantiate(endGameEffect, Vector3.zero,
+            Quaternion.identity).ParticleSystemDone += EndGameEffectDone;
         }
         else
         {

@@ -108,7 +108,7 @@ public class FloatingBaloons : CustomMainGameScript {
 	  
 		yield return new WaitForSeconds(spawnTime);
 
-		GameObject baloon = Instantiate(baloonPrefab, spawnPoints[rndSpawnPoint.getRandom()].position, Quaternion.identity) as GameObject;
+		GameObject baloon = Instantiate(baloonPrefab, spawnPoints[rndSpawnPoint.getRandom()].position, Quaternion.identity);
 		
 
 		ObjectSequence baloonObject = baloon.transform.GetChild(0).gameObject.GetComponent<ObjectSequence>();
@@ -197,7 +197,7 @@ public class FloatingBaloons : CustomMainGameScript {
 
 								_good2FXSoundclip.Play();
 
-								askedFace.transform.DOScale(new Vector3(0f,0f,0f), 1F).SetEase(Ease.OutBack).OnComplete(
+								askedFace.transform.DOScale(Vector3.zero, 1F).SetEase(Ease.OutBack).OnComplete(
 									
 									delegate {
 										ballonsPoped = 0;
