@@ -33,20 +33,22 @@ public class MarioClone2Test : GameTest
         platform.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
         platform.leftX = 4f;
         platform.rightX = 10f;
+        platform.moveTime = 8f;
         PlatformMoverY2 obstacle = Box("obstacle", 20f, 0f, true, "badObstacle").AddComponent<PlatformMoverY2>();
         obstacle.upY = 3f;
+        obstacle.moveTime = 8f;
         Box("end", 30f, 0f, true, "finalDestination");
 
         Host.Frame();
-        Host.Hold(game.buttons[1], 0.2f);
+        Host.Hold(game.buttons[1], 0.8f);
         Assert.Equal(platform.transform, car.transform.parent);
         float x = car.transform.position.x - platform.transform.position.x;
         Until(() => platform.transform.position.x == 10f);
         Assert.Equal(10f + x, car.transform.position.x, 3);
-        Host.Hold(game.buttons[0], 0.3f);
+        Host.Hold(game.buttons[0], 1.2f);
         Assert.Null(car.transform.parent);
         Until(() => obstacle.transform.position.y == 0f);
-        Host.Hold(game.buttons[1], 1f);
+        Host.Hold(game.buttons[1], 1.5f);
         Assert.Equal(1, Clones("bad"));
         Until(() => !game.carRenderers[0].enabled, 0.3f);
         Until(() => game.carRenderers[0].enabled, 0.3f);
@@ -56,7 +58,9 @@ public class MarioClone2Test : GameTest
         Assert.Equal(new Vector3(14f, 0f), car.transform.position);
         Until(() => Clones("bad") == 0, 1f);
         Until(() => obstacle.transform.position.y > 2.5f);
-        Host.Hold(game.buttons[1], 1f);
+        Host.Hold(game.buttons[1], 0.48f); // it drives on the press frame too: half a second at maxspeed
+        Assert.Equal(14f + game.maxspeed * 0.5f, car.transform.position.x, 3);
+        Host.Hold(game.buttons[1], 4f);
         Assert.Equal(1, Clones("good"));
         Assert.Equal(car.transform.position, camera.transform.position);
         Until(() => game == null);

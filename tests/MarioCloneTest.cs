@@ -35,20 +35,22 @@ public class MarioCloneTest : GameTest
         platform.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
         platform.leftX = 4f;
         platform.rightX = 10f;
+        platform.moveTime = 8f;
         PlatformMoverY obstacle = Box("obstacle", 20f, 0f, true, "badObstacle").AddComponent<PlatformMoverY>();
         obstacle.upY = 3f;
+        obstacle.moveTime = 8f;
 
         Host.Frame();
         Assert.Equal(game.carSequence.CurrentChildIndex, game.humanSequence.CurrentChildIndex);
-        Host.Hold(game.buttons[1], 0.2f);
+        Host.Hold(game.buttons[1], 0.8f);
         Assert.Equal(platform.transform, human.transform.parent);
         float x = human.transform.position.x - platform.transform.position.x;
         Until(() => platform.transform.position.x == 10f);
         Assert.Equal(10f + x, human.transform.position.x, 3);
-        Host.Hold(game.buttons[0], 0.3f);
+        Host.Hold(game.buttons[0], 1.2f);
         Assert.Null(human.transform.parent);
         Until(() => obstacle.transform.position.y == 0f);
-        Host.Hold(game.buttons[1], 1f);
+        Host.Hold(game.buttons[1], 1.5f);
         Assert.True(Shown(game.ghost) && !Shown(human));
         Assert.Equal(1, Clones("bad"));
         Until(() => Shown(human));
@@ -56,7 +58,9 @@ public class MarioCloneTest : GameTest
         Assert.Equal(6.5f, game.ghost.transform.position.y);
         Assert.Equal(new Vector3(14f, 0f), human.transform.position);
         Until(() => obstacle.transform.position.y > 2.5f);
-        Host.Hold(game.buttons[1], 1f);
+        Host.Hold(game.buttons[1], 0.48f); // it runs on the press frame too: half a second at maxspeed
+        Assert.Equal(14f + game.maxspeed * 0.5f, human.transform.position.x, 3);
+        Host.Hold(game.buttons[1], 4f);
         Assert.Equal(1, Clones("good"));
         Assert.Equal(human.transform.position, camera.transform.position);
         Vector3 atCar = human.transform.position;

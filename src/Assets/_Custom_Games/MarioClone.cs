@@ -165,6 +165,6 @@ public class MarioClone : CustomMainGameScript {
             humanAnimators[humanSequenceIndex].Play("run");
         }
 
-        humanRigidbody2D.velocity = new Vector2((horizontal) * maxspeed, humanRigidbody2D.velocity.y);
+        humanRigidbody2D.velocity = new Vector2(horizontal, humanRigidbody2D.velocity.y);
     }
 }

@@ -180,7 +180,7 @@ public class MarioClone2 : CustomMainGameScript {
 		    } else {
 		        carAnimator.Play("run");
 		    }
-		    carRigidbody2D.velocity = new Vector2(horizontal * maxspeed, carRigidbody2D.velocity.y);
+		    carRigidbody2D.velocity = new Vector2(horizontal, carRigidbody2D.velocity.y);
 		}
 	}
 }

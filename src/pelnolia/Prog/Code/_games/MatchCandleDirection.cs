@@ -307,7 +307,7 @@ public class MatchCandleDirection : CustomMainGameScript
         {
             Sequences = new List<int[]>();
             int[] sequence = new int[] { 1, 2, 3 };
-            Sequences.Add(sequence);
+            Sequences.Add((int[])sequence.Clone());
 
             while (NextPermutation(sequence))
             {
